@@ -603,7 +603,7 @@ namespace Garviza.Communication.Test
                 string informacao = garviza.Receive(30000);
 
                 // Realiza o parse da string de informações retornada pelo equipamento
-                if (garviza.Type == eType.TMS03_MTV_1a)
+                if (garviza.Type == eType.MTV1)
                 {
                     Display(FormatsLeituraTanqueMtv1(informacao));
                 }
@@ -632,7 +632,7 @@ namespace Garviza.Communication.Test
                 string informacao = garviza.Receive(30000);
 
                 // Realiza o parse da string de informações retornada pelo equipamento
-                if (garviza.Type == eType.TMS03_MTV_1a)
+                if (garviza.Type == eType.MTV1)
                 {
                     Display(FormatsLeituraTanqueMtv1(informacao));
                 }
@@ -738,7 +738,7 @@ namespace Garviza.Communication.Test
                 string informacao = garviza.Receive(2000);
 
                 // Exibe as informações lidas
-                if (garviza.Type == eType.TMS03_MTV_1a)
+                if (garviza.Type == eType.MTV1)
                 {
                     Display(FormatsLeituraTanqueMtv1(informacao));
                 }
