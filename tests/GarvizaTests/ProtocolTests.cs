@@ -32,7 +32,7 @@ namespace Garviza.Communication.Tests
         }
 
         [Fact]
-        public void ComIO_WrongLrc_TheReceiverAnswersNckAndBothSidesFail()
+        public async Task ComIO_WrongLrc_TheReceiverAnswersNckAndBothSidesFail()
         {
             using (ComIO tx = new ComIO(Equipamentos.PortaX))
             using (ComIO rx = new ComIO(Equipamentos.PortaY))
@@ -46,7 +46,7 @@ namespace Garviza.Communication.Tests
                 Exception envio = Record.Exception(() => tx.Send(frame, 1000));
 
                 Assert.Equal("ComIO." + Equipamentos.PortaX + ".TX: Recebido - <nck>", envio.InnerException.Message);
-                Assert.EndsWith("RX: Transmitido - <nck>: Recebido: 1C, Calculado: 1B", recebe.Result.InnerException.Message);
+                Assert.EndsWith("RX: Transmitido - <nck>: Recebido: 1C, Calculado: 1B", (await recebe).InnerException.Message);
             }
         }
 
