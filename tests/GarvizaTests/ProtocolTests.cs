@@ -73,5 +73,18 @@ namespace Garviza.Communication.Tests
                 Assert.Equal($"rx: '{pErro}' - {pMensagem}\r\n", parser.Invoke(formulario.Form, new object[] { pErro + "\r" }));
             }
         }
+
+        [Theory]
+        [InlineData("FormatsLeituraTanqueMt1", "001075003030000012500017500193232111226L", "Unidade apresentação.: Litros")]
+        [InlineData("FormatsLeituraTanqueMtv1", "ET", "rx: 'ET' - Mensage de erro inválida")]
+        [InlineData("FormataLeituraProgramada", "193232111226012500001", "Número do Tanque.: 001")]
+        public void Replies_WithoutSeparatorAtTheEndOrOfOneOrTwoCharacters_StillShowInTheLog(string pParser, string pResposta, string pMostra)
+        {
+            using (Formulario formulario = new Formulario())
+            {
+                MethodInfo parser = typeof(TstGarvizaDLL_Single).GetMethod(pParser, BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.Contains(pMostra, (string)parser.Invoke(formulario.Form, new object[] { pResposta }));
+            }
+        }
     }
 }

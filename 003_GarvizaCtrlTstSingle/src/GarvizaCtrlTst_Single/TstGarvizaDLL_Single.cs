@@ -344,7 +344,7 @@ namespace Garviza.Communication.Test
                     index++;
                 }
                 
-                pc = (byte)pInformacao[index];
+                pc = (byte)(index < pInformacao.Length ? pInformacao[index] : 0);
                 index++;
             }
             while (pc == Components.Message.K_SOH);
@@ -394,7 +394,7 @@ namespace Garviza.Communication.Test
                     index++;
                 }
 
-                pc = (byte)pInformacao[index];
+                pc = (byte)(index < pInformacao.Length ? pInformacao[index] : 0);
                 index++;
             }
             while (pc == Components.Message.K_SOH);
@@ -428,7 +428,7 @@ namespace Garviza.Communication.Test
                     index += 3;
                 }
 
-                pc = (byte)pInformacao[index];
+                pc = (byte)(index < pInformacao.Length ? pInformacao[index] : 0);
                 index++;
             }
             while (pc == Components.Message.K_SOH);
