@@ -64,17 +64,17 @@ namespace Garviza.Communication.Components
                     throw new Exception($"{this.K_Name}.Receive: Erro ao abrir porta serial: '{this.portName}'",error);
                 }
 
-                // seleciona a garvizaição
+                // seleciona o equipamento
                 try
                 {
                     Message messageToSend = new Message("ID", address.ToString("00"));
                     this.comIO.Send(messageToSend.Buf, 1000);
 
-                    string receivedINformation = this.Receive(1000);
+                    string receivedInformation = this.Receive(1000);
                     
                     this.isOpen = true;
 
-                    this.family = receivedINformation.Substring(0, 1);
+                    this.family = receivedInformation.Substring(0, 1);
                 } catch (Exception error)
                 {
                     throw new Exception($"{this.K_Name}.Receive: Erro ao selecionar equipamento: '{this.address}'", error);
@@ -89,10 +89,10 @@ namespace Garviza.Communication.Components
                     Message messageToSend = new Message("CF", infoToSend);
                     this.comIO.Send(messageToSend.Buf, 1000);
 
-                    string receivedINformation = this.Receive(1000);
+                    string receivedInformation = this.Receive(1000);
 
-                    this.numTanques = int.Parse(receivedINformation.Substring(0, 2));
-                    this.ofe = receivedINformation.Substring(2, 6);
+                    this.numTanques = int.Parse(receivedInformation.Substring(0, 2));
+                    this.ofe = receivedInformation.Substring(2, 6);
                 } catch (Exception error)
                 {
                     throw new Exception($"{this.K_Name}.Receive: Erro ao ler configuração (número de tanques) do equipamento: '{this.address}'", error);
@@ -145,19 +145,19 @@ namespace Garviza.Communication.Components
         {
             try
             {
-                string receivedINformation = "";
+                string receivedInformation = "";
                 Message receivedMessage;
                 do
                 {
                     byte[] receivedMessageBuffer = this.comIO.Receive(pTimeout);
                     receivedMessage = new Message(receivedMessageBuffer);
-                    receivedINformation += receivedMessage.Body;
+                    receivedInformation += receivedMessage.Body;
 
                     Console.WriteLine($"{this.K_Name}.Receive: {receivedMessage.ToString()}");
 
                 } while (receivedMessage.Next);
 
-                return receivedINformation;
+                return receivedInformation;
             } catch (Exception error) {
                 throw new Exception($"{this.K_Name}.Receive: Erro ao receber mensagen", error);
             }
