@@ -127,7 +127,7 @@ namespace Garviza.Communication.Components
             {
                 this.SetTimeout(pTimeout);
 
-                while ((read = (byte)this.ReadByte()) != Message.K_STX) { Console.WriteLine((int)read); }
+                while ((read = (byte)this.ReadByte()) != Message.K_STX) { Console.WriteLine(read); }
             
                 this.SetTimeout(pTimeout);
                 
