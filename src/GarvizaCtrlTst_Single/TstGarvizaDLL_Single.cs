@@ -308,7 +308,7 @@ namespace Garviza.Communication.Test
             return (pEstaoRbar == "A" ? K_EstadoRbar[0] : K_EstadoRbar[1]);
         }
 
-        private string FormatsLeituraTanqueMt1(string pInformacao)
+        private string FormataLeituraTanqueMt1(string pInformacao)
         {
             string info = "";
 
@@ -352,7 +352,7 @@ namespace Garviza.Communication.Test
             return info;
         }
 
-        private string FormatsLeituraTanqueMtv1(string pInformacao)
+        private string FormataLeituraTanqueMtv1(string pInformacao)
         {
             string info="";
 
@@ -605,11 +605,11 @@ namespace Garviza.Communication.Test
                 // Realiza o parse da string de informações retornada pelo equipamento
                 if (garviza.Type == eType.MTV1)
                 {
-                    Display(FormatsLeituraTanqueMtv1(informacao));
+                    Display(FormataLeituraTanqueMtv1(informacao));
                 }
                 else
                 {
-                    Display(FormatsLeituraTanqueMt1(informacao));
+                    Display(FormataLeituraTanqueMt1(informacao));
                 }
             }
             catch (Exception ex)
@@ -634,11 +634,11 @@ namespace Garviza.Communication.Test
                 // Realiza o parse da string de informações retornada pelo equipamento
                 if (garviza.Type == eType.MTV1)
                 {
-                    Display(FormatsLeituraTanqueMtv1(informacao));
+                    Display(FormataLeituraTanqueMtv1(informacao));
                 }
                 else
                 {
-                    Display(FormatsLeituraTanqueMt1(informacao));
+                    Display(FormataLeituraTanqueMt1(informacao));
                 }
             }
             catch (Exception ex)
@@ -740,11 +740,11 @@ namespace Garviza.Communication.Test
                 // Exibe as informações lidas
                 if (garviza.Type == eType.MTV1)
                 {
-                    Display(FormatsLeituraTanqueMtv1(informacao));
+                    Display(FormataLeituraTanqueMtv1(informacao));
                 }
                 else
                 {
-                    Display(FormatsLeituraTanqueMt1(informacao));
+                    Display(FormataLeituraTanqueMt1(informacao));
                 }
             }
             catch (Exception ex)

@@ -69,14 +69,14 @@ namespace Garviza.Communication.Tests
         {
             using (Formulario formulario = new Formulario())
             {
-                MethodInfo parser = typeof(TstGarvizaDLL_Single).GetMethod("FormatsLeituraTanqueMt1", BindingFlags.NonPublic | BindingFlags.Instance);
+                MethodInfo parser = typeof(TstGarvizaDLL_Single).GetMethod("FormataLeituraTanqueMt1", BindingFlags.NonPublic | BindingFlags.Instance);
                 Assert.Equal($"rx: '{pErro}' - {pMensagem}\r\n", parser.Invoke(formulario.Form, new object[] { pErro + "\r" }));
             }
         }
 
         [Theory]
-        [InlineData("FormatsLeituraTanqueMt1", "001075003030000012500017500193232111226L", "Unidade apresentação.: Litros")]
-        [InlineData("FormatsLeituraTanqueMtv1", "ET", "rx: 'ET' - Mensage de erro inválida")]
+        [InlineData("FormataLeituraTanqueMt1", "001075003030000012500017500193232111226L", "Unidade apresentação.: Litros")]
+        [InlineData("FormataLeituraTanqueMtv1", "ET", "rx: 'ET' - Mensage de erro inválida")]
         [InlineData("FormataLeituraProgramada", "193232111226012500001", "Número do Tanque.: 001")]
         public void Replies_WithoutSeparatorAtTheEndOrOfOneOrTwoCharacters_StillShowInTheLog(string pParser, string pResposta, string pMostra)
         {
