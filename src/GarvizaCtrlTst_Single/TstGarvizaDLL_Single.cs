@@ -96,7 +96,7 @@ namespace Garviza.Communication.Test
                     garviza = new Comm((eType)Enum.Parse(typeof(eType), cbType.Text), 1, cbCom.Text);
                     
                     // Inicializa a combobox do Messages
-                    cbMessage.DataSource = (cbType.SelectedIndex == 0 ? K_MsgElet1 : cbType.SelectedIndex == 1 ? K_MsgMt1 : K_MsgMtv1);
+                    cbMessage.DataSource = (cbType.SelectedIndex == (int)eType.ELET1 ? K_MsgElet1 : cbType.SelectedIndex == (int)eType.MT1 ? K_MsgMt1 : K_MsgMtv1);
 
                     // Desabilida as opções de Comunicação
                     cbCom.Enabled = false;
@@ -150,9 +150,9 @@ namespace Garviza.Communication.Test
                     
                     // Verifica se a Familia do Equipamento conectado é compativel com a Familia Escolhida
                     if (!(( (garviza.Family == "A") && 
-                            ((cbType.SelectedIndex == 0) || (cbType.SelectedIndex == 1))) ||
+                            ((cbType.SelectedIndex == (int)eType.ELET1) || (cbType.SelectedIndex == (int)eType.MT1))) ||
                         (   (garviza.Family == "B") && 
-                            (cbType.SelectedIndex == 2))))
+                            (cbType.SelectedIndex == (int)eType.MTV1))))
                     {
                         Display( string.Format( "A Familia de equipamento conectado não confere com o escolhido !! Equipamento: {0} - Escolhido: {1}", Familia(garviza.Family), cbType.Text));
                     }
