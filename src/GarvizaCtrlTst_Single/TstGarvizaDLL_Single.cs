@@ -303,9 +303,9 @@ namespace Garviza.Communication.Test
             return K_EstadoSensor[index];
         }
 
-        private string EstadoRbar(string pEstaoRbar)
+        private string EstadoRbar(string pEstadoRbar)
         {
-            return (pEstaoRbar == "A" ? K_EstadoRbar[0] : K_EstadoRbar[1]);
+            return (pEstadoRbar == "A" ? K_EstadoRbar[0] : K_EstadoRbar[1]);
         }
 
         private string FormataLeituraTanqueMt1(string pInformacao)
@@ -547,8 +547,8 @@ namespace Garviza.Communication.Test
         // e atualiza a tela com as informações lidas
         private void MsgIDSelect()
         {
-            string tank = "01";
-            string selec = "ID" + tank;
+            string address = "01";
+            string selec = "ID" + address;
             
             // Envio da Mensagem IDs
             try
@@ -647,7 +647,7 @@ namespace Garviza.Communication.Test
             }
         }
 
-        // Envia o comando de Eejuste de Data e hora, obtém a resposta do equipamento
+        // Envia o comando de Ajuste de Data e hora, obtém a resposta do equipamento
         // e atualiza a tela com as informações lidas
         private void MsgAR()
         {
